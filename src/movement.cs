@@ -1,0 +1,223 @@
+using UnityEngine;
+using Debug = UnityEngine.Debug;
+using UnityEngine.UI;
+
+/// <summary>
+/// Drives one block group; its children are the blocks, and the group is removed once all of them
+/// have fallen off.
+/// </summary>
+public class movement : MonoBehaviour
+{
+    public Text count;
+    public counter counter;
+    bool move;
+    bool on;
+    bool istravel;
+    bool left;
+    bool right;
+    bool forward;
+    bool back;
+    bool leftclose;
+    bool rightclose;
+    bool forwardclose;
+    bool backclose;
+    bool canimove;
+    RaycastHit left1, right1, forward1, back1;
+    public float checkdis;
+    // Use this for initialization
+    void Start()
+    {
+        counter = GameObject.Find("counter").GetComponent<counter>();
+        canimove = false;
+        istravel = false;
+        clearing();
+        // Runs the game 15 times faster, so physics and Time.deltaTime-based motion are scaled up;
+        // counter resets it to 1 on a win.
+        Time.timeScale = 15;
+    }
+    public void moveacces()
+    {
+        canimove = true;
+    }
+
+    
+    void FixedUpdate()
+    {
+        count.text = transform.childCount.ToString();
+        // Destroy only takes effect at the end of the frame, so the rest of this step still runs
+        // once.
+        if (transform.childCount==0)
+        {
+            on = false;
+            counter.callme();
+            Destroy(gameObject);
+        }
+        if (canimove == true)
+        {
+            if (Input.GetMouseButton(0))
+            {
+                if (move == true)
+                {
+                    float mouseX = Input.GetAxis("Mouse X") * Mathf.Deg2Rad;
+                    float mouseY = Input.GetAxis("Mouse Y") * Mathf.Deg2Rad;
+                    // Only pure horizontal or pure vertical drags pick a direction; a diagonal
+                    // drag with both axes nonzero is ignored.
+                    if (mouseX == 0 || mouseY == 0)
+                    {
+                        if (mouseX > 0)
+                        {
+                            right = true;
+                            istravel = true;
+                        }
+                        if (mouseX < 0)
+                        {
+                            left = true;
+                            istravel = true;
+                        }
+
+                        if (mouseY > 0)
+                        {
+                            forward = true;
+                            istravel = true;
+                        }
+                        if (mouseY < 0)
+                        {
+                            back = true;
+                            istravel = true;
+                        }
+                    }
+                }
+            }
+            if (on == true)
+            {
+                if (canimove == true)
+                {
+                    if (istravel == true)
+                    {
+                        // The "close" flags are true when that side was clear within 0.9 in
+                        // checkpath, despite the name.
+                        if (leftclose == true && left == true)
+{
+
+                            // Clearing move locks the chosen direction until clearing() runs, so a
+                            // later drag cannot add another one.
+                            move = false;
+                            this.transform.Translate(Vector3.left * 0.35f * Time.deltaTime);
+                            Physics.Raycast(transform.position, Vector3.left, out left1, checkdis);
+                            if (left1.collider != null)
+                            {
+                                // Hitting a wall or a fallen block within checkdis stops the group
+                                // and re-checks which sides are free.
+                                if (left1.collider.tag == "wall" || left1.collider.tag == "over")
+                                {
+                                    clearing();
+                                }
+
+                            }
+                        }
+
+                        // Here the ray is cast before translating, unlike the left case, which
+                        // translates first.
+                        if (rightclose == true && right == true) {
+
+                            move = false;
+
+                            Physics.Raycast(transform.position, Vector3.right, out right1,checkdis);
+                            if (right1.collider != null)
+                            {
+                                if (right1.collider.tag == "wall" || right1.collider.tag == "over")
+                                {
+                                    clearing();
+                                }
+
+                            }
+
+                            this.transform.Translate(Vector3.right * 0.35f * Time.deltaTime);
+                        }
+                        if (forwardclose == true && forward == true) {
+
+                            move = false;
+                            Physics.Raycast(transform.position, Vector3.forward, out forward1,checkdis);
+                            if (forward1.collider != null) {
+                                if (forward1.collider.tag == "wall" || forward1.collider.tag == "over")
+                                { 
+                                    clearing();
+                                }
+
+                            }
+                            this.transform.Translate(Vector3.forward * 0.35f * Time.deltaTime);
+
+                        }
+
+                        if (backclose == true && back == true) {
+                        
+                            move = false;
+
+                            Physics.Raycast(transform.position, Vector3.back, out back1,checkdis);
+                            if (back1.collider != null) { 
+                                if (back1.collider.tag == "wall" || back1.collider.tag == "over")
+                                    {
+                                    clearing();
+                                }
+                            }
+                            this.transform.Translate(Vector3.back * 0.35f * Time.deltaTime);
+                        }
+
+                        }
+
+                    //when to check if im close with a wall I need to clear the prev direction which is saved
+
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Resets to idle: no direction, movement disabled until a child is selected again, all sides
+    /// assumed free before checkpath clears the blocked ones.
+    /// </summary>
+    public void clearing()//making sure all are closed
+    {
+        left = right = forward = back = istravel = canimove = false;
+        move = on = leftclose = rightclose = forwardclose = backclose = true;
+        checkpath();
+    }
+
+    public void checkpath()
+    {
+
+        Physics.Raycast(transform.position, Vector3.forward, out forward1, 0.9f);
+        Physics.Raycast(transform.position, Vector3.back, out back1, 0.9f);
+        Physics.Raycast(transform.position, Vector3.left, out left1, 0.9f);
+        Physics.Raycast(transform.position, Vector3.right, out right1, 0.9f);
+        if (forward1.collider != null)
+        {
+            Debug.Log(this.gameObject.name + forward1.collider.name);
+            forwardclose = false;
+        }
+        if (back1.collider != null)
+        {
+            backclose = false;
+        }
+        if (left1.collider != null)
+        {
+            Debug.Log(this.gameObject.name + left1.collider.name);
+            leftclose = false;
+        }
+        if (right1.collider != null)
+        {
+            Debug.Log(this.gameObject.name + right1.collider.name);
+            rightclose = false;
+        }
+
+        // Blocked on all four sides while still holding blocks means the level cannot be finished.
+        if (leftclose == false && rightclose == false && backclose == false && forwardclose == false)
+        {
+            if(this.transform.childCount != 0)
+            {
+                counter.lvlover();
+                Debug.Log(this.gameObject.name);
+            }
+        }
+    }
+}
