@@ -14,8 +14,7 @@ public class takeScreenShot : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // Reads KeyCode.G directly, so changing the public key field has no effect.
-        if (Input.GetKeyDown(KeyCode.G))
+        if (Input.GetKeyDown(key))
         {
             resolution = Screen.width + "X" + Screen.height;
             ScreenCapture.CaptureScreenshot(

@@ -354,6 +354,8 @@ public class AdManager : MonoBehaviour
 
         public void OnError(int code, string message)
         {
+            isLoaded = false;
+            isLoading = false;
         }
 
         /// <summary>
