@@ -97,10 +97,10 @@ public class AdTests
     }
 
     [Fact]
-    public void ClosingReloadsBothExpressAdsAndDislikingFreesTheBanner()
+    public void TheInterstitialShowsAndClosingReloadsBothExpressAdsAndDislikingFreesTheBanner()
     {
         World.Start(1, "0");
-        World.Line("call AdManager.ShowNormalAd");
+        Assert.Contains("interstitial shown: YOUR_INTERSTITIAL_CODE_ID", World.Line("call AdManager.ShowNormalAd"));
         string closed = World.Line("ad close");
         Assert.Contains(banner, closed);
         Assert.Contains(interstitial, closed);
