@@ -17,11 +17,13 @@ static class World
     public static string switchReply, timerReply;
     public static int switchAsked, timerAsked;
     static TcpListener server;
+    static int run;
 
     public static void Start(int level, string switchBody = "1", string timerBody = "30")
     {
         switchReply = switchBody;
         timerReply = timerBody;
+        run++;
         switchAsked = timerAsked = 0;
         if (server == null)
         {
@@ -30,8 +32,9 @@ static class World
             new Thread(Serve) { IsBackground = true }.Start();
         }
         string url = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port;
-        AdManager.bgurl = url + "/ads/switch.php";
-        AdManager.timeurl = url + "/ads/timer.php";
+        // Each start's requests carry its number, so that those left over from the test before are not counted.
+        AdManager.bgurl = url + "/ads/switch.php?" + run;
+        AdManager.timeurl = url + "/ads/timer.php?" + run;
         AdManager.Instance = null;
         foreach (var flag in typeof(AdManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
         {
@@ -67,11 +70,12 @@ static class World
             using var client = server.AcceptTcpClient();
             var stream = client.GetStream();
             var request = new StreamReader(stream);
-            bool timer = request.ReadLine().Contains("timer");
+            string asked = request.ReadLine();
+            bool timer = asked.Contains("timer"), now = asked.Contains("?" + run + " ");
             while (request.ReadLine() != "") { }
             string body = timer ? timerReply : switchReply;
-            if (timer) timerAsked++;
-            else switchAsked++;
+            if (now && timer) timerAsked++;
+            else if (now) switchAsked++;
             stream.Write(Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + Encoding.UTF8.GetByteCount(body) + "\r\nConnection: close\r\n\r\n" + body));
         }
     }
