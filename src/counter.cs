@@ -16,7 +16,8 @@ public class counter : MonoBehaviour {
 
     /// <summary>
     /// Called once per group that empties; when present reaches howmany the level is won, the next
-    /// build index is saved as "level" and ads are requested.
+    /// build index (the last one once the last level is won) is saved as "level" and ads are
+    /// requested.
     /// </summary>
     public void callme()
     {
@@ -27,7 +28,7 @@ public class counter : MonoBehaviour {
                 pop.SetActive(true);
             // Restores normal speed; movement.Start set timeScale to 15.
             Time.timeScale = 1;
-            PlayerPrefs.SetInt("level", SceneManager.GetActiveScene().buildIndex + 1);
+            PlayerPrefs.SetInt("level", Mathf.Min(SceneManager.GetActiveScene().buildIndex + 1, SceneManager.sceneCountInBuildSettings - 1));
             // Every third level (next index 3, 6, 9...) asks for the reward ad directly; other
             // levels go through the timer-gated request.
             if ((SceneManager.GetActiveScene().buildIndex + 1) % 3 == 0)

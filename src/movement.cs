@@ -44,9 +44,9 @@ public class movement : MonoBehaviour
     void FixedUpdate()
     {
         count.text = transform.childCount.ToString();
-        // Destroy only takes effect at the end of the frame, so the rest of this step still runs
-        // once.
-        if (transform.childCount==0)
+        // Destroy may only take effect at the end of the frame, after more fixed steps; on is
+        // cleared here so that the emptied group is counted once.
+        if (transform.childCount==0 && on)
         {
             on = false;
             counter.callme();

@@ -11,6 +11,8 @@ namespace UnityEngine.SceneManagement
     {
         public static Scene GetActiveScene() => new Scene { buildIndex = Engine.activeScene };
 
+        public static int sceneCountInBuildSettings => Engine.scenes.Count;
+
         public static void LoadScene(int sceneBuildIndex)
         {
             if (Engine.scenes.ContainsKey(sceneBuildIndex)) Engine.pendingScene = sceneBuildIndex;

@@ -407,6 +407,8 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Deg2Rad = (float)Math.PI / 180;
+
+        public static int Min(int a, int b) => Math.Min(a, b);
     }
 
     public static class Random

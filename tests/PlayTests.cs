@@ -43,6 +43,14 @@ public class PlayTests
         Assert.Equal(2, PlayerPrefs.GetInt("level", 0));
         World.Line("wait 5");
         Assert.Equal(0, World.Count("reward video shown"));
+
+        World.Start(1);
+        Engine.scenes.Remove(2);
+        Engine.scenes.Remove(3);
+        World.Line("press 400 300");
+        World.Line("move 5 0");
+        World.Line("wait 40");
+        Assert.Equal(1, PlayerPrefs.GetInt("level", 0));
     }
 
     [Fact]
