@@ -17,10 +17,10 @@ public class movement : MonoBehaviour
     bool right;
     bool forward;
     bool back;
-    bool leftclose;
-    bool rightclose;
-    bool forwardclose;
-    bool backclose;
+    bool leftfree;
+    bool rightfree;
+    bool forwardfree;
+    bool backfree;
     bool canimove;
     RaycastHit left1, right1, forward1, back1;
     public float checkdis;
@@ -94,9 +94,7 @@ public class movement : MonoBehaviour
                 {
                     if (istravel == true)
                     {
-                        // The "close" flags are true when that side was clear within 0.9 in
-                        // checkpath, despite the name.
-                        if (leftclose == true && left == true)
+                        if (leftfree == true && left == true)
 {
 
                             // Clearing move locks the chosen direction until clearing() runs, so a
@@ -118,7 +116,7 @@ public class movement : MonoBehaviour
 
                         // Here the ray is cast before translating, unlike the left case, which
                         // translates first.
-                        if (rightclose == true && right == true) {
+                        if (rightfree == true && right == true) {
 
                             move = false;
 
@@ -134,7 +132,7 @@ public class movement : MonoBehaviour
 
                             this.transform.Translate(Vector3.right * 0.35f * Time.deltaTime);
                         }
-                        if (forwardclose == true && forward == true) {
+                        if (forwardfree == true && forward == true) {
 
                             move = false;
                             Physics.Raycast(transform.position, Vector3.forward, out forward1,checkdis);
@@ -149,7 +147,7 @@ public class movement : MonoBehaviour
 
                         }
 
-                        if (backclose == true && back == true) {
+                        if (backfree == true && back == true) {
                         
                             move = false;
 
@@ -179,7 +177,7 @@ public class movement : MonoBehaviour
     public void clearing()//making sure all are closed
     {
         left = right = forward = back = istravel = canimove = false;
-        move = on = leftclose = rightclose = forwardclose = backclose = true;
+        move = on = leftfree = rightfree = forwardfree = backfree = true;
         checkpath();
     }
 
@@ -193,25 +191,25 @@ public class movement : MonoBehaviour
         if (forward1.collider != null)
         {
             Debug.Log(this.gameObject.name + forward1.collider.name);
-            forwardclose = false;
+            forwardfree = false;
         }
         if (back1.collider != null)
         {
-            backclose = false;
+            backfree = false;
         }
         if (left1.collider != null)
         {
             Debug.Log(this.gameObject.name + left1.collider.name);
-            leftclose = false;
+            leftfree = false;
         }
         if (right1.collider != null)
         {
             Debug.Log(this.gameObject.name + right1.collider.name);
-            rightclose = false;
+            rightfree = false;
         }
 
         // Blocked on all four sides while still holding blocks means the level cannot be finished.
-        if (leftclose == false && rightclose == false && backclose == false && forwardclose == false)
+        if (leftfree == false && rightfree == false && backfree == false && forwardfree == false)
         {
             if(this.transform.childCount != 0)
             {
