@@ -22,7 +22,7 @@ public class movement : MonoBehaviour
     bool forwardfree;
     bool backfree;
     bool canimove;
-    RaycastHit left1, right1, forward1, back1;
+    RaycastHit lefthit, righthit, forwardhit, backhit;
     public float checkdis;
     // Use this for initialization
     void Start()
@@ -101,12 +101,12 @@ public class movement : MonoBehaviour
                             // later drag cannot add another one.
                             move = false;
                             this.transform.Translate(Vector3.left * 0.35f * Time.deltaTime);
-                            Physics.Raycast(transform.position, Vector3.left, out left1, checkdis);
-                            if (left1.collider != null)
+                            Physics.Raycast(transform.position, Vector3.left, out lefthit, checkdis);
+                            if (lefthit.collider != null)
                             {
                                 // Hitting a wall or a fallen block within checkdis stops the group
                                 // and re-checks which sides are free.
-                                if (left1.collider.tag == "wall" || left1.collider.tag == "over")
+                                if (lefthit.collider.tag == "wall" || lefthit.collider.tag == "over")
                                 {
                                     clearing();
                                 }
@@ -120,10 +120,10 @@ public class movement : MonoBehaviour
 
                             move = false;
 
-                            Physics.Raycast(transform.position, Vector3.right, out right1,checkdis);
-                            if (right1.collider != null)
+                            Physics.Raycast(transform.position, Vector3.right, out righthit,checkdis);
+                            if (righthit.collider != null)
                             {
-                                if (right1.collider.tag == "wall" || right1.collider.tag == "over")
+                                if (righthit.collider.tag == "wall" || righthit.collider.tag == "over")
                                 {
                                     clearing();
                                 }
@@ -135,9 +135,9 @@ public class movement : MonoBehaviour
                         if (forwardfree == true && forward == true) {
 
                             move = false;
-                            Physics.Raycast(transform.position, Vector3.forward, out forward1,checkdis);
-                            if (forward1.collider != null) {
-                                if (forward1.collider.tag == "wall" || forward1.collider.tag == "over")
+                            Physics.Raycast(transform.position, Vector3.forward, out forwardhit,checkdis);
+                            if (forwardhit.collider != null) {
+                                if (forwardhit.collider.tag == "wall" || forwardhit.collider.tag == "over")
                                 { 
                                     clearing();
                                 }
@@ -151,9 +151,9 @@ public class movement : MonoBehaviour
                         
                             move = false;
 
-                            Physics.Raycast(transform.position, Vector3.back, out back1,checkdis);
-                            if (back1.collider != null) { 
-                                if (back1.collider.tag == "wall" || back1.collider.tag == "over")
+                            Physics.Raycast(transform.position, Vector3.back, out backhit,checkdis);
+                            if (backhit.collider != null) { 
+                                if (backhit.collider.tag == "wall" || backhit.collider.tag == "over")
                                     {
                                     clearing();
                                 }
@@ -184,27 +184,27 @@ public class movement : MonoBehaviour
     public void checkpath()
     {
 
-        Physics.Raycast(transform.position, Vector3.forward, out forward1, 0.9f);
-        Physics.Raycast(transform.position, Vector3.back, out back1, 0.9f);
-        Physics.Raycast(transform.position, Vector3.left, out left1, 0.9f);
-        Physics.Raycast(transform.position, Vector3.right, out right1, 0.9f);
-        if (forward1.collider != null)
+        Physics.Raycast(transform.position, Vector3.forward, out forwardhit, 0.9f);
+        Physics.Raycast(transform.position, Vector3.back, out backhit, 0.9f);
+        Physics.Raycast(transform.position, Vector3.left, out lefthit, 0.9f);
+        Physics.Raycast(transform.position, Vector3.right, out righthit, 0.9f);
+        if (forwardhit.collider != null)
         {
-            Debug.Log(this.gameObject.name + forward1.collider.name);
+            Debug.Log(this.gameObject.name + forwardhit.collider.name);
             forwardfree = false;
         }
-        if (back1.collider != null)
+        if (backhit.collider != null)
         {
             backfree = false;
         }
-        if (left1.collider != null)
+        if (lefthit.collider != null)
         {
-            Debug.Log(this.gameObject.name + left1.collider.name);
+            Debug.Log(this.gameObject.name + lefthit.collider.name);
             leftfree = false;
         }
-        if (right1.collider != null)
+        if (righthit.collider != null)
         {
-            Debug.Log(this.gameObject.name + right1.collider.name);
+            Debug.Log(this.gameObject.name + righthit.collider.name);
             rightfree = false;
         }
 
